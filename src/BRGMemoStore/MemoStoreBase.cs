@@ -112,6 +112,7 @@ namespace lorrevia.com.Bridge.Common
             m_MemoID = GUID.GetGUID();
             m_OwnerID = inOwnerID;
             m_UseType = inUseType;
+            m_ExpireTime = UTCDateTime.MaxDateTime;
             m_Updated = false;
             m_NotFound = true;
             Clear();
@@ -245,7 +246,7 @@ namespace lorrevia.com.Bridge.Common
                 else
                 {
                     m_NotFound = false;
-                    ExpireTime = tMemoStore.ExpireTime;
+                    m_ExpireTime = tMemoStore.ExpireTime;
                     EncodeString = tMemoStore.MemoData;
                 }
             }
