@@ -273,7 +273,7 @@ namespace lorrevia.com.Bridge.Common
         {
             m_AmazonCertificateID = inTBLAmazonCertificate.AmazonCertificateID;
             m_AccessKeyID = inTBLAmazonCertificate.AccessKeyID;
-            m_SecretAccessKey = inTBLAmazonCertificate.SecretAccessKey;
+            m_SecretAccessKey = inTBLAmazonCertificate.SecretAccessKey_OldVersion;
             m_OwnerID = inTBLAmazonCertificate.OwnerID;
             m_Information = inTBLAmazonCertificate.Information;
             m_CreateTime = inTBLAmazonCertificate.CreateTime;
