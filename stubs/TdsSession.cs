@@ -43,11 +43,12 @@ namespace SqlServerStandIn
                         //RESETCONNECTION of a pooled connection
                         Use(m_LoginDatabase);
                     }
-                    if (!Handle(tType, tPayload))
+                    bool tOpen = Handle(tType, tPayload);
+                    m_Writer.Send(m_Stream, m_Spid);
+                    if (!tOpen)
                     {
                         break;
                     }
-                    m_Writer.Send(m_Stream, m_Spid);
                 }
             }
             catch (IOException)
