@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using lorrevia.com.Bridge.Common;
+using lorrevia.com.Bridge.DB;
+using Xunit;
+
+namespace lorrevia.com.Bridge.Tests
+{
+    [Collection("Store")]
+    public class AzureTests
+    {
+        private readonly string m_OwnerID = GUID.GetGUID();
+
+        [Fact]
+        public void AzureCertificate_KeepsItsSettingsAndData_ForItsPasswordOnly_SortedByThumbprint()
+        {
+            byte[] tData = { 1, 2, 3, 0, 255 };
+            TBLAzureCertificate tCertificate = new TBLAzureCertificate()
+            {
+                OwnerID = m_OwnerID, AzureCertificateName = "証明書", AzureThumbprint = "B2", AzureAccessFQDN = "management.example",
+                AzureAccessPort = 8443, AzureAccessMSVersion = "2014-06-01", AzureExpirationTime = new UTCDateTime(new DateTime(2030, 1, 2, 3, 4, 5, 6))
+            };
+            tCertificate.SetAzureCertificateData("password", tData);
+            using (StoreDBConnect tConnection = new StoreDBConnect(StoreFixture.AppName))
+            {
+                tCertificate.Insert(tConnection);
+                foreach (string tThumbprint in new[] { "C3", "A1" })
+                {
+                    new TBLAzureCertificate() { OwnerID = m_OwnerID, AzureThumbprint = tThumbprint }.Insert(tConnection);
+                }
+                TBLAzureCertificate tRead = TBLAzureCertificate.GetTBLAzureCertificate(tCertificate.AzureCertificateID, tConnection);
+                Assert.Equal("証明書", tRead.AzureCertificateName);
+                Assert.Equal("management.example", tRead.AzureAccessFQDN);
+                Assert.Equal(8443, tRead.AzureAccessPort);
+                Assert.Equal("2014-06-01", tRead.AzureAccessMSVersion);
+                Assert.Equal("20300102030405006", tRead.AzureExpirationTime.SaveDateTimeWithMillisec);
+                Assert.Equal(tData, tRead.GetAzureCertificateData("password"));
+                byte[] tWrong = null;
+                try
+                {
+                    tWrong = tRead.GetAzureCertificateData("other");
+                }
+                catch (CryptographicException)
+                {
+                }
+                Assert.NotEqual(tData, tWrong);
+                Assert.Equal(new[] { "A1", "B2", "C3" }, TBLAzureCertificate.GetTBLAzureCertificatesWithOwnerID(m_OwnerID, tConnection).Select(c => c.AzureThumbprint));
+            }
+        }
+
+        [Fact]
+        public void AzureApplication_KeepsItsClientSecretAndDisplayName()
+        {
+            TBLAzureApplication tApplication = new TBLAzureApplication()
+            {
+                OwnerID = m_OwnerID, DisplayName = "アプリ 'one'", ApplicationID = "app-id", DirectoryID = "dir-id", CredentialPassword = "cred", ClientSecret = "s3cr3t"
+            };
+            using (StoreDBConnect tConnection = new StoreDBConnect(StoreFixture.AppName))
+            {
+                tApplication.Insert(tConnection);
+                TBLAzureApplication tRead = TBLAzureApplication.GetTBLAzureApplication(tApplication.AzureApplicationID, tConnection);
+                Assert.Equal("アプリ 'one'", tRead.DisplayName);
+                Assert.Equal("s3cr3t", tRead.ClientSecret);
+                Assert.Equal("app-id", tRead.ApplicationID);
+                Assert.Equal("dir-id", tRead.DirectoryID);
+            }
+        }
+
+        [Fact]
+        public void AzureApplications_OrderedByTheStoredDisplayName_ComeInTheNamesOrder()
+        {
+            using (StoreDBConnect tConnection = new StoreDBConnect(StoreFixture.AppName))
+            {
+                foreach (string tName in new[] { "日本", "beta", "alpha", "Alpha", "alph" })
+                {
+                    new TBLAzureApplication() { OwnerID = m_OwnerID, DisplayName = tName }.Insert(tConnection);
+                }
+                TBLAzureApplication[] tApplications = TBLAzureApplication.GetTBLAzureApplications(
+                    "Select * From B02T Where B02101 = " + DBTableSQLBase.SetDBString(m_OwnerID) + " Order by B02001", tConnection);
+                Assert.Equal(new[] { "Alpha", "alph", "alpha", "beta", "日本" }, tApplications.Select(a => a.DisplayName));
+            }
+        }
+    }
+}
