@@ -25,7 +25,7 @@ namespace lorrevia.com.Bridge.Common
             {
                 throw new UserException("Resource Not Found -- " + inResourceName);
             }
-            m_Reader = new StreamReader(tStream, Encoding.GetEncoding("shift_jis"));
+            m_Reader = new StreamReader(tStream, Encoding.GetEncoding(inTextEncode.ToString()));
         }
 
         /// <summary>
