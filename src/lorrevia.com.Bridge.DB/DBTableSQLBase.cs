@@ -64,10 +64,6 @@ namespace lorrevia.com.Bridge.DB
         /// </summary>
         public static string SetDBString(string inValue)
         {
-            if (inValue == null)
-            {
-                return "NULL";
-            }
             return "N'" + inValue.Replace("'", "''") + "'";
         }
 

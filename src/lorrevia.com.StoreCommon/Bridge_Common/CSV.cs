@@ -1,10 +1,7 @@
-using System.Collections.Generic;
-using System.Text;
-
 namespace lorrevia.com.Bridge.Common
 {
     /// <summary>
-    /// カンマ区切りの文字列のリストです。カンマや「"」を含む項目は「"」で囲みます。空文字列は項目なしを表します。
+    /// カンマ区切りの文字列のリストです。空文字列は項目なしを表します。
     /// </summary>
     public class CSV
     {
@@ -36,36 +33,7 @@ namespace lorrevia.com.Bridge.Common
         /// </summary>
         public CSV(string inString, StringStyle inStyle)
         {
-            List<string> tItems = new List<string>();
-            if (inString.Length > 0)
-            {
-                StringBuilder tItem = new StringBuilder();
-                bool tQuoted = false;
-                for (int tIndex = 0; tIndex < inString.Length; tIndex++)
-                {
-                    char tChar = inString[tIndex];
-                    if (tChar == '"' && tQuoted && tIndex + 1 < inString.Length && inString[tIndex + 1] == '"')
-                    {
-                        tItem.Append('"');
-                        tIndex++;
-                    }
-                    else if (tChar == '"')
-                    {
-                        tQuoted = !tQuoted;
-                    }
-                    else if (tChar == ',' && !tQuoted)
-                    {
-                        tItems.Add(tItem.ToString());
-                        tItem.Clear();
-                    }
-                    else
-                    {
-                        tItem.Append(tChar);
-                    }
-                }
-                tItems.Add(tItem.ToString());
-            }
-            m_Items = tItems.ToArray();
+            m_Items = inString.Length == 0 ? new string[0] : inString.Split(',');
         }
 
         public string this[int inIndex]
@@ -76,7 +44,7 @@ namespace lorrevia.com.Bridge.Common
             }
             set
             {
-                m_Items[inIndex] = value ?? string.Empty;
+                m_Items[inIndex] = value;
             }
         }
 
@@ -95,12 +63,7 @@ namespace lorrevia.com.Bridge.Common
         {
             get
             {
-                string[] tItems = new string[m_Items.Length];
-                for (int tIndex = 0; tIndex < m_Items.Length; tIndex++)
-                {
-                    tItems[tIndex] = m_Items[tIndex].IndexOfAny(new char[] { ',', '"' }) < 0 ? m_Items[tIndex] : "\"" + m_Items[tIndex].Replace("\"", "\"\"") + "\"";
-                }
-                return string.Join(",", tItems);
+                return string.Join(",", m_Items);
             }
         }
     }
