@@ -189,7 +189,14 @@ namespace SqlServerStandIn
                 }
                 if (m_Transaction != null)
                 {
-                    if (inRequest == 7) m_Transaction.Commit(); else m_Transaction.Rollback();
+                    if (inRequest == 7)
+                    {
+                        m_Transaction.Commit();
+                    }
+                    else
+                    {
+                        m_Transaction.Rollback();
+                    }
                     m_Transaction.Dispose();
                     m_Transaction = null;
                 }
@@ -282,8 +289,18 @@ namespace SqlServerStandIn
                     m_Writer.Int(0);
                     m_Writer.UShort(0x0001);
                     m_Writer.Byte(tTypes[tIndex]);
-                    if (tTypes[tIndex] == TdsWriter.TypeInt) m_Writer.Byte(4); else m_Writer.UShort(0xFFFF);
-                    if (tTypes[tIndex] == TdsWriter.TypeNVarChar) m_Writer.Bytes(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 });
+                    if (tTypes[tIndex] == TdsWriter.TypeInt)
+                    {
+                        m_Writer.Byte(4);
+                    }
+                    else
+                    {
+                        m_Writer.UShort(0xFFFF);
+                    }
+                    if (tTypes[tIndex] == TdsWriter.TypeNVarChar)
+                    {
+                        m_Writer.Bytes(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 });
+                    }
                     m_Writer.BVarChar(tReader.GetName(tIndex));
                 }
                 long tRows = 0;
@@ -296,7 +313,10 @@ namespace SqlServerStandIn
                         if (tTypes[tIndex] == TdsWriter.TypeInt)
                         {
                             m_Writer.Byte(tValue == null ? 0 : 4);
-                            if (tValue != null) m_Writer.Int(Convert.ToInt32(tValue));
+                            if (tValue != null)
+                            {
+                                m_Writer.Int(Convert.ToInt32(tValue));
+                            }
                         }
                         else if (tValue == null || tValue is byte[])
                         {
@@ -304,8 +324,7 @@ namespace SqlServerStandIn
                         }
                         else
                         {
-                            string tText = Convert.ToString(tValue, System.Globalization.CultureInfo.InvariantCulture);
-                            m_Writer.Plp(tTypes[tIndex] == TdsWriter.TypeVarBinary ? Encoding.UTF8.GetBytes(tText) : Encoding.Unicode.GetBytes(tText));
+                            m_Writer.Plp(Encoding.Unicode.GetBytes(Convert.ToString(tValue, System.Globalization.CultureInfo.InvariantCulture)));
                         }
                     }
                     tRows++;

@@ -41,8 +41,18 @@ namespace SqlServerStandIn
         public void TransactionChange(int inType, long inDescriptor)
         {
             Byte(0xE3); UShort(11); Byte(inType);
-            if (inType == 8) { Byte(8); Long(inDescriptor); Byte(0); }
-            else { Byte(0); Byte(8); Long(inDescriptor); }
+            if (inType == 8)
+            {
+                Byte(8);
+                Long(inDescriptor);
+                Byte(0);
+            }
+            else
+            {
+                Byte(0);
+                Byte(8);
+                Long(inDescriptor);
+            }
             Done(0, 0, 0);
         }
 
@@ -57,9 +67,17 @@ namespace SqlServerStandIn
         /// <summary>A PLP value of a MAX type: total length, one chunk, terminator; null is the PLP NULL.</summary>
         public void Plp(byte[] inValue)
         {
-            if (inValue == null) { Long(-1); return; }
+            if (inValue == null)
+            {
+                Long(-1);
+                return;
+            }
             Long(inValue.Length);
-            if (inValue.Length > 0) { Int(inValue.Length); Bytes(inValue); }
+            if (inValue.Length > 0)
+            {
+                Int(inValue.Length);
+                Bytes(inValue);
+            }
             Int(0);
         }
 
@@ -67,7 +85,10 @@ namespace SqlServerStandIn
         public void Send(NetworkStream inStream, int inSpid)
         {
             byte[] tData = m_Buffer.ToArray();
-            if (m_LastDone >= 0) tData[m_LastDone + 1] &= 0xFE;
+            if (m_LastDone >= 0)
+            {
+                tData[m_LastDone + 1] &= 0xFE;
+            }
             int tOffset = 0;
             byte tPacketID = 1;
             do
