@@ -111,14 +111,15 @@ namespace lorrevia.com.Bridge.Common
                     string tSql = tTextReader.Line.Trim();
                     if(CheckSql(tSql))
                     {
+                        //文字列リテラル(N'...')に入るパスとパスワードは ' を重ねる
                         tSQL.Append(string.Format(tSql,
                             inDBName,
-                            inDBPath,
+                            inDBPath.Replace("'", "''"),
                             inDBSize,
-                            inLogPath,
+                            inLogPath.Replace("'", "''"),
                             inLogSize, 
                             inUserName, 
-                            inPassword)+System.Environment.NewLine);
+                            inPassword.Replace("'", "''"))+System.Environment.NewLine);
                     }
                 }
             }
