@@ -36,15 +36,10 @@ namespace lorrevia.com.Bridge.Tests
                 Assert.Equal("2014-06-01", tRead.AzureAccessMSVersion);
                 Assert.Equal("20300102030405006", tRead.AzureExpirationTime.SaveDateTimeWithMillisec);
                 Assert.Equal(tData, tRead.GetAzureCertificateData("password"));
-                byte[] tWrong = null;
-                try
+                foreach (int tTry in Enumerable.Range(0, 1500))
                 {
-                    tWrong = tRead.GetAzureCertificateData("other");
+                    Assert.Throws<CryptographicException>(() => tRead.GetAzureCertificateData("other" + tTry));
                 }
-                catch (CryptographicException)
-                {
-                }
-                Assert.NotEqual(tData, tWrong);
                 Assert.Equal(new[] { "A1", "B2", "C3" }, TBLAzureCertificate.GetTBLAzureCertificatesWithOwnerID(m_OwnerID, tConnection).Select(c => c.AzureThumbprint));
             }
         }
