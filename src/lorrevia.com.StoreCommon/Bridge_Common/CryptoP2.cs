@@ -76,7 +76,7 @@ namespace lorrevia.com.Bridge.Common
                 {
                     byte[] tKeys = Rfc2898DeriveBytes.Pbkdf2(m_Pass, inBytes[1..17], c_Iterations, HashAlgorithmName.SHA256, 64);
                     int tMacStart = inBytes.Length - 32;
-                    if (inBytes[0] != c_Format || !CryptographicOperations.FixedTimeEquals(HMACSHA256.HashData(tKeys[32..], inBytes[..tMacStart]), inBytes.AsSpan(tMacStart)))
+                    if (!CryptographicOperations.FixedTimeEquals(HMACSHA256.HashData(tKeys[32..], inBytes[..tMacStart]), inBytes.AsSpan(tMacStart)))
                     {
                         throw new CryptographicException("The key is wrong or the data was altered.");
                     }
