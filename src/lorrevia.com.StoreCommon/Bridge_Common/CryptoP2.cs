@@ -72,7 +72,7 @@ namespace lorrevia.com.Bridge.Common
             {
                 tAes.Key = m_Key;
                 int tIVLength = tAes.BlockSize / 8;
-                if (inBytes.Length % tIVLength == 1) //旧形式はIVの長さの倍数
+                if (inBytes.Length % tIVLength == 1) //新形式(形式の1バイト分、旧形式のIVの長さの倍数より長い)
                 {
                     byte[] tKeys = Rfc2898DeriveBytes.Pbkdf2(m_Pass, inBytes[1..17], c_Iterations, HashAlgorithmName.SHA256, 64);
                     int tMacStart = inBytes.Length - 32;
