@@ -59,7 +59,30 @@ namespace lorrevia.com.Bridge.Tests
                 Assert.Equal("s3cr3t", tRead.ClientSecret);
                 Assert.Equal("app-id", tRead.ApplicationID);
                 Assert.Equal("dir-id", tRead.DirectoryID);
+                Assert.Equal("cred", tRead.CredentialPassword);
+
+                //行だけからはパスワードもシークレットも得られない
+                string tRow = null;
+                DBTableSQLBase.GetTBL("Select * From B02T Where B02000 = " + DBTableSQLBase.SetDBString(tApplication.AzureApplicationID), tConnection,
+                    r => { tRow = r.GetDBString("B02801"); return null; });
+                BSTRX tItems = new BSTRX(tRow, BSTRX.StringStyle.Base64Extension);
+                Assert.DoesNotContain("cred", tItems.Items);
+                Assert.Throws<CryptographicException>(() => new CryptoP2(tApplication.AzureApplicationID + tItems[2] + "CLIENT_SECRET_SALT_PLACEHOLDER").Decode(tItems[3]));
             }
+
+            //StoreSecretKeyより前の形式(平文のパスワード)の行も読める
+            BSTRX tOldItems = new BSTRX(4);
+            tOldItems[0] = "app-id";
+            tOldItems[2] = "cred";
+            tOldItems[3] = new CryptoP2("old-id" + "cred" + "CLIENT_SECRET_SALT_PLACEHOLDER").Encode("s3cr3t");
+            BSTRX tOldRecord = new BSTRX(7);
+            tOldRecord[0] = "old-id";
+            tOldRecord[3] = tOldItems.Base64Extension;
+            tOldRecord[4] = tOldRecord[5] = UTCDateTime.InitialDateTime.SaveDateTimeWithMillisec;
+            tOldRecord[6] = "0";
+            TBLAzureApplication tOld = new TBLAzureApplication(tOldRecord.Base64Extension);
+            Assert.Equal("cred", tOld.CredentialPassword);
+            Assert.Equal("s3cr3t", tOld.ClientSecret);
         }
 
         [Fact]

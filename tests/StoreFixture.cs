@@ -24,7 +24,7 @@ namespace lorrevia.com.Bridge.Tests
             INIFolder = new BRGEnvironments(BRGEnvironments.BridgeSystemCD).INIFileFolderPath;
             Directory.CreateDirectory(INIFolder);
             File.WriteAllText(Path.Combine(INIFolder, "StoreCentral.ini"),
-                "StoreDBFQDN=localhost\nStoreDBPort=" + m_Server.Port + "\nStoreDBName=BRGStoreTest\nMaxGenCount=3\n");
+                "StoreDBFQDN=localhost\nStoreDBPort=" + m_Server.Port + "\nStoreDBName=BRGStoreTest\nMaxGenCount=3\nStoreSecretKey=" + Guid.NewGuid().ToString("N") + "\n");
             File.WriteAllText(Path.Combine(INIFolder, "CommonDB.ini"), "AdminUser=sa\nAdminPassword=" + tAdminPassword + "\n");
             File.Delete(Path.Combine(INIFolder, "SmallStoreENV.ini"));
             StoreDBCreator.CreateDB(DataFolder);

@@ -9,6 +9,7 @@ namespace lorrevia.com.Bridge.Common
     /// </summary>
     public class TBLAzureApplication : TBLAzureApplication_Base
     {
+        private string m_SecretKey; //DBの外(StoreCentral.ini)の暗号化キー
         #region Creator
         /// <summary>
         /// 新規にインスタンスを生成する時に使用
@@ -46,11 +47,12 @@ namespace lorrevia.com.Bridge.Common
         /// <remarks>SQLの生成・エンコードの前に実行されます。</remarks>
         protected override void GetValue()
         {
-            BSTRX content = new BSTRX(4);
+            m_SecretKey = INIStoreCentral.StoreSecretKey;
+            BSTRX content = new BSTRX(5);
             content[0] = ApplicationID;
             content[1] = DirectoryID;
-            content[2] = CredentialPassword;
             content[3] = ClientSecretEncoder.Encode(ClientSecret);
+            content[4] = CredentialPasswordEncoder.Encode(CredentialPassword); //平文のcontent[2]は空
             Information = content.Base64Extension;
         }
 
@@ -66,9 +68,11 @@ namespace lorrevia.com.Bridge.Common
             else
             {
                 BSTRX content = new BSTRX(Information, BSTRX.StringStyle.Base64Extension);
+                //旧形式(4項目)はパスワードが平文で、キーにStoreSecretKeyを含まない
+                m_SecretKey = content.Items.Length > 4 ? INIStoreCentral.StoreSecretKey : string.Empty;
                 this.ApplicationID = content[0];
                 this.DirectoryID = content[1];
-                this.CredentialPassword = content[2];
+                this.CredentialPassword = content.Items.Length > 4 ? CredentialPasswordEncoder.Decode(content[4]) : content[2];
                 this.ClientSecret = ClientSecretEncoder.Decode(content[3]);
             }
         }
@@ -112,7 +116,18 @@ namespace lorrevia.com.Bridge.Common
         {
             get
             {
-                return new CryptoP2(this.AzureApplicationID + this.CredentialPassword + "CLIENT_SECRET_SALT_PLACEHOLDER");
+                return new CryptoP2(this.AzureApplicationID + this.CredentialPassword + m_SecretKey + "CLIENT_SECRET_SALT_PLACEHOLDER");
+            }
+        }
+
+        /// <summary>
+        /// クレデンシャルパスワードの暗号化
+        /// </summary>
+        private CryptoP2 CredentialPasswordEncoder
+        {
+            get
+            {
+                return new CryptoP2(this.AzureApplicationID + m_SecretKey);
             }
         }
         #endregion

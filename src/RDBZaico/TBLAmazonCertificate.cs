@@ -7,6 +7,8 @@ namespace lorrevia.com.Bridge.Common
     /// </summary>
     public class TBLAmazonCertificate : TBLAmazonCertificate_Base
     {
+        private string m_SecretKey; //DBの外(StoreCentral.ini)の暗号化キー
+
         /// <summary>
         /// 初期化を行います。
         /// </summary>
@@ -42,10 +44,11 @@ namespace lorrevia.com.Bridge.Common
 
         protected override void GetValue()
         {
-            BSTRX tBSTR = new BSTRX(3);
+            m_SecretKey = INIStoreCentral.StoreSecretKey;
+            BSTRX tBSTR = new BSTRX(4);
             tBSTR[0] = AmazonCertificateName;
-            tBSTR[1] = CredentialPassword;
             tBSTR[2] = SecretAccessKeyEncoder.Encode(SecretAccessKey);
+            tBSTR[3] = CredentialPasswordEncoder.Encode(CredentialPassword); //平文のtBSTR[1]は空
             Information = tBSTR.Base64Extension;
         }
 
@@ -60,7 +63,9 @@ namespace lorrevia.com.Bridge.Common
             AmazonCertificateName = tBSTR[0];
             if (tBSTR.Items.Length > 1)
             {
-                CredentialPassword = tBSTR[1];
+                //旧形式(3項目)はパスワードが平文で、キーにStoreSecretKeyを含まない
+                m_SecretKey = tBSTR.Items.Length > 3 ? INIStoreCentral.StoreSecretKey : string.Empty;
+                CredentialPassword = tBSTR.Items.Length > 3 ? CredentialPasswordEncoder.Decode(tBSTR[3]) : tBSTR[1];
                 SecretAccessKey = SecretAccessKeyEncoder.Decode(tBSTR[2]);
             }
             else
@@ -78,7 +83,15 @@ namespace lorrevia.com.Bridge.Common
         {
             get
             {
-                return new CryptoP2(AmazonCertificateID + CredentialPassword + "SECRET_KEY_SUFFIX_PLACEHOLDER");
+                return new CryptoP2(AmazonCertificateID + CredentialPassword + m_SecretKey + "SECRET_KEY_SUFFIX_PLACEHOLDER");
+            }
+        }
+
+        private CryptoP2 CredentialPasswordEncoder
+        {
+            get
+            {
+                return new CryptoP2(AmazonCertificateID + m_SecretKey);
             }
         }
 

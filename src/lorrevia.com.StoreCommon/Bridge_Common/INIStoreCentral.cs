@@ -72,6 +72,23 @@ namespace lorrevia.com.Bridge.Common
         }
 
         /// <summary>
+        /// 保存する秘密情報(クレデンシャルパスワード、シークレット)の暗号化キー
+        /// </summary>
+        /// <remarks>DBの外に置くキーなので初期値はなく、記述がない場合は例外になります。</remarks>
+        public static string StoreSecretKey
+        {
+            get
+            {
+                string tKey = s_INIFile["StoreSecretKey"].GetStringSingleValue(string.Empty);
+                if (tKey.Length == 0)
+                {
+                    throw new UserException(c_FileName + " has no StoreSecretKey, the key for the stored secrets");
+                }
+                return tKey;
+            }
+        }
+
+        /// <summary>
         /// 接続のタイムアウト(秒)
         /// </summary>
         public static int ConnectionTimeoutSeconds
