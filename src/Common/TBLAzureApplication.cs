@@ -10,6 +10,7 @@ namespace lorrevia.com.Bridge.Common
     public class TBLAzureApplication : TBLAzureApplication_Base
     {
         private string m_SecretKey; //DBの外(StoreCentral.ini)の暗号化キー
+
         #region Creator
         /// <summary>
         /// 新規にインスタンスを生成する時に使用
