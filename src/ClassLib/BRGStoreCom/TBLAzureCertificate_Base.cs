@@ -179,7 +179,7 @@ namespace lorrevia.com.Bridge.Common {
 		/// </summary>
 		/// <param name="inConnection">DBConnection</param>
 		public virtual void Refresh(DB.DBConnectionBase inConnection) {
-			TBLAzureCertificate tBLAzureCertificate = (TBLAzureCertificate)TBLAzureCertificate.GetTBLAzureCertificate(
+			TBLAzureCertificate tBLAzureCertificate = TBLAzureCertificate.GetTBLAzureCertificate(
 																			m_AzureCertificateID,
 																			inConnection);
 			if (tBLAzureCertificate == null) {
@@ -192,7 +192,7 @@ namespace lorrevia.com.Bridge.Common {
 		/// </summary>
 		/// <param name="inConnection">DBConnection</param>
 		public virtual void RefreshWithLock(DB.DBConnectionBase inConnection) {
-			TBLAzureCertificate tBLAzureCertificate = (TBLAzureCertificate)TBLAzureCertificate.GetTBLAzureCertificateWithLock(
+			TBLAzureCertificate tBLAzureCertificate = TBLAzureCertificate.GetTBLAzureCertificateWithLock(
 																			m_AzureCertificateID,
 																			inConnection);
 			if (tBLAzureCertificate == null) {
@@ -206,7 +206,7 @@ namespace lorrevia.com.Bridge.Common {
 		/// <param name="inConnection">DBConnection</param>
 		/// <returns>正常時 true</returns>
 		public virtual bool RefreshWithCheck(DB.DBConnectionBase inConnection) {
-			TBLAzureCertificate tBLAzureCertificate = (TBLAzureCertificate)TBLAzureCertificate.GetTBLAzureCertificate(
+			TBLAzureCertificate tBLAzureCertificate = TBLAzureCertificate.GetTBLAzureCertificate(
 																				m_AzureCertificateID,
 																				inConnection);
 			if (tBLAzureCertificate == null) {
@@ -224,7 +224,7 @@ namespace lorrevia.com.Bridge.Common {
 		/// <param name="inConnection">DBConnection</param>
 		/// <returns>正常時 true</returns>
 		public virtual bool RefreshWithLockCheck(DB.DBConnectionBase inConnection) {
-			TBLAzureCertificate tBLAzureCertificate = (TBLAzureCertificate)TBLAzureCertificate.GetTBLAzureCertificateWithLock(
+			TBLAzureCertificate tBLAzureCertificate = TBLAzureCertificate.GetTBLAzureCertificateWithLock(
 																				m_AzureCertificateID,
 																				inConnection);
 			if (tBLAzureCertificate == null) {
