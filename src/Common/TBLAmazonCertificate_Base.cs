@@ -197,13 +197,13 @@ namespace lorrevia.com.Bridge.Common
         /// <param name="inConnection">コネクション</param>
         public virtual void Refresh(DBConnectionBase inConnection)
         {
-            TBLAmazonCertificate list;
-            list = TBLAmazonCertificate.GetTBLAmazonCertificate(m_AmazonCertificateID, inConnection);
-            if (list == null)
+            TBLAmazonCertificate tTBLAmazonCertificate;
+            tTBLAmazonCertificate = TBLAmazonCertificate.GetTBLAmazonCertificate(m_AmazonCertificateID, inConnection);
+            if (tTBLAmazonCertificate == null)
             {
                 throw new UserException("Refresh Error -- Data Not Found");
             }
-            SetRefresh(list);
+            SetRefresh(tTBLAmazonCertificate);
         }
 
         /// <summary>
@@ -212,13 +212,13 @@ namespace lorrevia.com.Bridge.Common
         /// <param name="inConnection">コネクション</param>
         public virtual void RefreshWithLock(DBConnectionBase inConnection)
         {
-            TBLAmazonCertificate list;
-            list = TBLAmazonCertificate.GetTBLAmazonCertificateWithLock(m_AmazonCertificateID, inConnection);
-            if (list == null)
+            TBLAmazonCertificate tTBLAmazonCertificate;
+            tTBLAmazonCertificate = TBLAmazonCertificate.GetTBLAmazonCertificateWithLock(m_AmazonCertificateID, inConnection);
+            if (tTBLAmazonCertificate == null)
             {
                 throw new UserException("Refresh Error -- Data Not Found");
             }
-            SetRefresh(list);
+            SetRefresh(tTBLAmazonCertificate);
         }
 
         /// <summary>
@@ -228,18 +228,18 @@ namespace lorrevia.com.Bridge.Common
         /// <returns>リフレッシュの成否</returns>
         public virtual bool RefreshWithCheck(DBConnectionBase inConnection)
         {
-            TBLAmazonCertificate list;
-            list = TBLAmazonCertificate.GetTBLAmazonCertificate(m_AmazonCertificateID, inConnection);
-            if (list == null)
+            TBLAmazonCertificate tTBLAmazonCertificate;
+            tTBLAmazonCertificate = TBLAmazonCertificate.GetTBLAmazonCertificate(m_AmazonCertificateID, inConnection);
+            if (tTBLAmazonCertificate == null)
             {
                 return false;
             }
 
-            if (m_UpdateCount != list.UpdateCount)
+            if (m_UpdateCount != tTBLAmazonCertificate.UpdateCount)
             {
                 return false;
             }
-            SetRefresh(list);
+            SetRefresh(tTBLAmazonCertificate);
             return true;
         }
 
@@ -250,18 +250,18 @@ namespace lorrevia.com.Bridge.Common
         /// <returns>リフレッシュの成否</returns>
         public virtual bool RefreshWithLockCheck(DBConnectionBase inConnection)
         {
-            TBLAmazonCertificate list;
-            list = TBLAmazonCertificate.GetTBLAmazonCertificateWithLock(m_AmazonCertificateID, inConnection);
-            if (list == null)
+            TBLAmazonCertificate tTBLAmazonCertificate;
+            tTBLAmazonCertificate = TBLAmazonCertificate.GetTBLAmazonCertificateWithLock(m_AmazonCertificateID, inConnection);
+            if (tTBLAmazonCertificate == null)
             {
                 return false;
             }
 
-            if (m_UpdateCount != list.UpdateCount)
+            if (m_UpdateCount != tTBLAmazonCertificate.UpdateCount)
             {
                 return false;
             }
-            SetRefresh(list);
+            SetRefresh(tTBLAmazonCertificate);
             return true;
         }
 

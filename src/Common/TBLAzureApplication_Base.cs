@@ -191,13 +191,13 @@ namespace lorrevia.com.Bridge.Common
         /// <param name="inConnection">コネクション</param>
         public virtual void Refresh(DBConnectionBase inConnection)
         {
-            TBLAzureApplication list;
-            list = TBLAzureApplication.GetTBLAzureApplication(m_AzureApplicationID, inConnection);
-            if (list == null)
+            TBLAzureApplication tTBLAzureApplication;
+            tTBLAzureApplication = TBLAzureApplication.GetTBLAzureApplication(m_AzureApplicationID, inConnection);
+            if (tTBLAzureApplication == null)
             {
                 throw new UserException("Refresh Error -- Data Not Found");
             }
-            SetRefresh(list);
+            SetRefresh(tTBLAzureApplication);
         }
 
         /// <summary>
@@ -206,13 +206,13 @@ namespace lorrevia.com.Bridge.Common
         /// <param name="inConnection">コネクション</param>
         public virtual void RefreshWithLock(DBConnectionBase inConnection)
         {
-            TBLAzureApplication list;
-            list = TBLAzureApplication.GetTBLAzureApplicationWithLock(m_AzureApplicationID, inConnection);
-            if (list == null)
+            TBLAzureApplication tTBLAzureApplication;
+            tTBLAzureApplication = TBLAzureApplication.GetTBLAzureApplicationWithLock(m_AzureApplicationID, inConnection);
+            if (tTBLAzureApplication == null)
             {
                 throw new UserException("Refresh Error -- Data Not Found");
             }
-            SetRefresh(list);
+            SetRefresh(tTBLAzureApplication);
         }
 
         /// <summary>
@@ -222,18 +222,18 @@ namespace lorrevia.com.Bridge.Common
         /// <returns>リフレッシュの成否</returns>
         public virtual bool RefreshWithCheck(DBConnectionBase inConnection)
         {
-            TBLAzureApplication list;
-            list = TBLAzureApplication.GetTBLAzureApplication(m_AzureApplicationID, inConnection);
-            if (list == null)
+            TBLAzureApplication tTBLAzureApplication;
+            tTBLAzureApplication = TBLAzureApplication.GetTBLAzureApplication(m_AzureApplicationID, inConnection);
+            if (tTBLAzureApplication == null)
             {
                 return false;
             }
 
-            if (m_UpdateCount != list.UpdateCount)
+            if (m_UpdateCount != tTBLAzureApplication.UpdateCount)
             {
                 return false;
             }
-            SetRefresh(list);
+            SetRefresh(tTBLAzureApplication);
             return true;
         }
 
@@ -244,18 +244,18 @@ namespace lorrevia.com.Bridge.Common
         /// <returns>リフレッシュの成否</returns>
         public virtual bool RefreshWithLockCheck(DBConnectionBase inConnection)
         {
-            TBLAzureApplication list;
-            list = TBLAzureApplication.GetTBLAzureApplicationWithLock(m_AzureApplicationID, inConnection);
-            if (list == null)
+            TBLAzureApplication tTBLAzureApplication;
+            tTBLAzureApplication = TBLAzureApplication.GetTBLAzureApplicationWithLock(m_AzureApplicationID, inConnection);
+            if (tTBLAzureApplication == null)
             {
                 return false;
             }
 
-            if (m_UpdateCount != list.UpdateCount)
+            if (m_UpdateCount != tTBLAzureApplication.UpdateCount)
             {
                 return false;
             }
-            SetRefresh(list);
+            SetRefresh(tTBLAzureApplication);
             return true;
         }
 
