@@ -189,12 +189,12 @@ namespace lorrevia.com.Bridge.Common
         /// </summary>
         public virtual void Refresh(lorrevia.com.Bridge.DB.DBConnectionBase inConnection)
         {
-            TBLMemoStore stc = TBLMemoStore.GetTBLMemoStore(m_MemoID, inConnection);
-            if (stc == null)
+            TBLMemoStore tTBLMemoStore = TBLMemoStore.GetTBLMemoStore(m_MemoID, inConnection);
+            if (tTBLMemoStore == null)
             {
                 throw new UserException("Refresh Error -- Data Not Found");
             }
-            SetRefresh(stc);
+            SetRefresh(tTBLMemoStore);
         }
         /// <summary>
         /// ReFreshWithLock
@@ -202,30 +202,30 @@ namespace lorrevia.com.Bridge.Common
         /// </summary>
         public virtual void RefreshWithLock(lorrevia.com.Bridge.DB.DBConnectionBase inConnection)
         {
-            TBLMemoStore stc = TBLMemoStore.GetTBLMemoStoreWithLock(m_MemoID, inConnection);
-            if (stc == null)
+            TBLMemoStore tTBLMemoStore = TBLMemoStore.GetTBLMemoStoreWithLock(m_MemoID, inConnection);
+            if (tTBLMemoStore == null)
             {
                 throw new UserException("Refresh Error -- Data Not Found");
             }
-            SetRefresh(stc);
+            SetRefresh(tTBLMemoStore);
         }
         /// <summary>
         /// ReFreshWithCheck
         /// </summary>
         public virtual bool RefreshWithCheck(lorrevia.com.Bridge.DB.DBConnectionBase inConnection)
         {
-            TBLMemoStore stc = TBLMemoStore.GetTBLMemoStore(m_MemoID, inConnection);
-            if (stc == null)
+            TBLMemoStore tTBLMemoStore = TBLMemoStore.GetTBLMemoStore(m_MemoID, inConnection);
+            if (tTBLMemoStore == null)
             {
                 return false;
             }
 
-            if (m_UpdateCount != stc.UpdateCount)
+            if (m_UpdateCount != tTBLMemoStore.UpdateCount)
             {
                 return false;
             }
 
-            SetRefresh(stc);
+            SetRefresh(tTBLMemoStore);
             return true;
         }
         /// <summary>
@@ -234,18 +234,18 @@ namespace lorrevia.com.Bridge.Common
         /// </summary>
         public virtual bool RefreshWithLockCheck(lorrevia.com.Bridge.DB.DBConnectionBase inConnection)
         {
-            TBLMemoStore stc = TBLMemoStore.GetTBLMemoStoreWithLock(m_MemoID, inConnection);
-            if (stc == null)
+            TBLMemoStore tTBLMemoStore = TBLMemoStore.GetTBLMemoStoreWithLock(m_MemoID, inConnection);
+            if (tTBLMemoStore == null)
             {
                 return false;
             }
 
-            if (m_UpdateCount != stc.UpdateCount)
+            if (m_UpdateCount != tTBLMemoStore.UpdateCount)
             {
                 return false;
             }
 
-            SetRefresh(stc);
+            SetRefresh(tTBLMemoStore);
             return true;
         }
 
@@ -300,28 +300,28 @@ namespace lorrevia.com.Bridge.Common
         {
             GetValue();
 
-            BSTRX x = new BSTRX(8);
-            x[0] = m_MemoID;
-            x[1] = m_OwnerID;
-            x[2] = System.Convert.ToString((int)(m_UseType));
-            x[3] = m_ExpireTime.SaveDateTimeWithMillisec;
-            x[4] = m_MemoData;
-            x[5] = m_CreateTime.SaveDateTimeWithMillisec;
-            x[6] = m_UpdateTime.SaveDateTimeWithMillisec;
-            x[7] = m_UpdateCount.ToString();
-            return x.Base64Extension;
+            BSTRX tBSTRX = new BSTRX(8);
+            tBSTRX[0] = m_MemoID;
+            tBSTRX[1] = m_OwnerID;
+            tBSTRX[2] = System.Convert.ToString((int)(m_UseType));
+            tBSTRX[3] = m_ExpireTime.SaveDateTimeWithMillisec;
+            tBSTRX[4] = m_MemoData;
+            tBSTRX[5] = m_CreateTime.SaveDateTimeWithMillisec;
+            tBSTRX[6] = m_UpdateTime.SaveDateTimeWithMillisec;
+            tBSTRX[7] = m_UpdateCount.ToString();
+            return tBSTRX.Base64Extension;
         }
         private void SetRecord(string inBase64)
         {
-            BSTRX x = new BSTRX(inBase64, BSTRX.StringStyle.Base64Extension);
-            m_MemoID = x[0];
-            m_OwnerID = x[1];
-            m_UseType = (UseTypeCode)(int.Parse(x[2]));
-            m_ExpireTime = new UTCDateTime(x[3]);
-            m_MemoData = x[4];
-            m_CreateTime = new UTCDateTime(x[5]);
-            m_UpdateTime = new UTCDateTime(x[6]);
-            m_UpdateCount = int.Parse(x[7]);
+            BSTRX tBSTRX = new BSTRX(inBase64, BSTRX.StringStyle.Base64Extension);
+            m_MemoID = tBSTRX[0];
+            m_OwnerID = tBSTRX[1];
+            m_UseType = (UseTypeCode)(int.Parse(tBSTRX[2]));
+            m_ExpireTime = new UTCDateTime(tBSTRX[3]);
+            m_MemoData = tBSTRX[4];
+            m_CreateTime = new UTCDateTime(tBSTRX[5]);
+            m_UpdateTime = new UTCDateTime(tBSTRX[6]);
+            m_UpdateCount = int.Parse(tBSTRX[7]);
 
             SetValue();
         }
