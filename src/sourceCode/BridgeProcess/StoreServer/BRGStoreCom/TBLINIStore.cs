@@ -118,7 +118,7 @@ namespace lorrevia.com.Bridge.Common
             // 世代管理
             TBLINIData[] tDatas = TBLINIData.GetTBLINIDatas(
                 string.Format("Select * From D02T with (TABLOCKX) Where D02001 = '{0}' and D02101 < '{1}' Order by D02101",
-                                   INIStoreID, "STAGING"), inStoreDBConnect);
+                                   INIStoreID, TBLINIData.c_Staging), inStoreDBConnect);
 
             long tCD;
             if (tDatas.Length >= MaxGenCount)
@@ -170,21 +170,21 @@ namespace lorrevia.com.Bridge.Common
 
             TBLINIData[] tDatas =TBLINIData.GetTBLINIDatas(
                 string.Format("Select * From D02T with (TABLOCKX) Where D02001 = '{0}' and D02101 = '{1}'",
-                                   INIStoreID, "STAGING"), inStoreDBConnect);
+                                   INIStoreID, TBLINIData.c_Staging), inStoreDBConnect);
 
             if (tDatas.Length == 0)
             {
                 // Staging Data 新規作成の場合
                 TBLINIData tStagingData = new TBLINIData();
                 tStagingData.INIStoreID = INIStoreID;
-                tStagingData.GenCD = "STAGING";
+                tStagingData.GenCD = TBLINIData.c_Staging;
                 tStagingData.INIData = inINIData;
                 tStagingData.Insert(inStoreDBConnect);
             }
             else
             {
                 // Staging dataを書き換える場合
-                tDatas[0].GenCD = "STAGING";
+                tDatas[0].GenCD = TBLINIData.c_Staging;
                 tDatas[0].DeployedTime = UTCDateTime.InitialDateTime;
                 tDatas[0].INIData = inINIData;
                 tDatas[0].Update(inStoreDBConnect);
@@ -197,7 +197,7 @@ namespace lorrevia.com.Bridge.Common
         {
             TBLINIData[] tDatas = TBLINIData.GetTBLINIDatas(
                         string.Format("Select * From D02T Where D02001 = '{0}' and D02101 = '{1}'",
-                                            INIStoreID, "STAGING"), inStoreDBConnect);
+                                            INIStoreID, TBLINIData.c_Staging), inStoreDBConnect);
 
             if (tDatas.Length == 0)
                 return null;
@@ -215,7 +215,7 @@ namespace lorrevia.com.Bridge.Common
             // 最新世代まで含む
             return TBLINIData.GetTBLINIDatas(
                     string.Format("Select * From D02T with (TABLOCKX) Where D02001 = '{0}' and D02101 < '{1}' Order by D02101 DESC",
-                                   INIStoreID, "STAGING"), inStoreDBConnect);
+                                   INIStoreID, TBLINIData.c_Staging), inStoreDBConnect);
         }
 
         /// <summary>
